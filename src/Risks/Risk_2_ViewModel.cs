@@ -1,0 +1,109 @@
+using IS_TMaRAS.InformationAssetsTree;
+using IS_TMaRAS.ObjectClasses;
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace IS_TMaRAS.Risks
+{
+    class Risk_2_ViewModel : InformationAssets_ViewModel
+    {
+        private TreeNode selectedNode;
+        private String selectedAssetRisk = "";
+        public TreeNode SelectedNode
+        {
+            get => selectedNode;
+            set
+            {
+                selectedNode = value;
+                if (SelectedNode == null)
+                {
+                    SelectedAssetRisk = "";
+                    OnPropertyChanged("SelectedNode");
+                    return;
+                }
+                try
+                {
+                    // Index 2 is GRIF_general_risk in the per-asset column order.
+                    SelectedAssetRisk = DBconnector.GetRow("AssetRisks", "Asset_Id", SelectedNode.Id, "*")[2];
+                }
+                catch (ArgumentNullException)
+                {
+                    // Recalculates the GRIF asset risks when no row can be read; the display
+                    // updates on the next selection.
+                    GRIF_Risk.CalculateAll_General_AssetRisks();
+                }
+
+                switch (SelectedNode.NodeType())
+                {
+                    case "Employee":
+                        SelectedNodeField_Values = ObjectClasses.Field_Value.GetFieldsList(DBconnector.GetColumnNames("Employees").ToArray(), SelectedNode.Employee.ParamsForInsertSQL_query()[1]);
+                        break;
+
+                    case "MaterialResource":
+                        SelectedNodeField_Values = ObjectClasses.Field_Value.GetFieldsList(DBconnector.GetColumnNames("MaterialResources").ToArray(), SelectedNode.MaterialResource.ParamsForInsertSQL_query()[1]);
+                        break;
+
+                    case "InformationResource":
+                        SelectedNodeField_Values = ObjectClasses.Field_Value.GetFieldsList(DBconnector.GetColumnNames("Resources").ToArray(), SelectedNode.InformationResource.ParamsForInsertSQL_query()[1]);
+                        break;
+
+                    case "Software":
+                        SelectedNodeField_Values = ObjectClasses.Field_Value.GetFieldsList(DBconnector.GetColumnNames("SoftwareAssets").ToArray(), SelectedNode.Software.ParamsForInsertSQL_query()[1]);
+                        break;
+                }
+                Risks = Risk.ParseFromDataTable(DBconnector.GetRows("AssetThreatRisks", new string[] { "@Id", "@Name" }, new string[] { SelectedNode.Get_ID_Name()[0], SelectedNode.Get_ID_Name()[1] }), true);
+                OnPropertyChanged("SelectedNode");
+            }
+        }
+        public String SelectedAssetRisk
+        {
+            get => selectedAssetRisk;
+            set
+            {
+                if (value == null)
+                {
+                    selectedAssetRisk = "";
+                }
+                else
+                {
+                    if (!value.Equals(""))
+                    {
+                        double res = double.Parse(value);
+                        // Unlike the first view, this one multiplies the stored value by 100
+                        // before showing it as a percentage.
+                        res = res * 100;
+                        selectedAssetRisk = res.ToString() + "%";
+                    }
+                    else
+                    {
+                        selectedAssetRisk = value;
+                    }
+                }
+                OnPropertyChanged("SelectedAssetRisk");
+            }
+        }
+        public void CalculateFuzzyRisk()
+        {
+            // A new calculator is built for each run, so no state carries over between clicks.
+            var test = new FuzzyLogicRisk();
+            test.CalculateAll_Fuzzy_AssetThreatRisks();
+        }
+        private ObservableCollection<Risk> risks = new ObservableCollection<Risk>();
+
+
+        public ObservableCollection<Risk> Risks
+        {
+            get => risks; set
+            {
+                risks = value;
+                OnPropertyChanged("Risks");
+            }
+        }
+
+        public Risk_2_ViewModel()
+        {
+        }
+    }
+
+}
