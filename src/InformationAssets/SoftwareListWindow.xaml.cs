@@ -10,7 +10,6 @@ using IS_TMaRAS.Databases;
 using IS_TMaRAS.ObjectClasses;
 using IS_TMaRAS.FunctionalClasses;
 using System.Collections.ObjectModel;
-using System.Data.SqlClient;
 using System.Data;
 
 namespace IS_TMaRAS.InformationAssets

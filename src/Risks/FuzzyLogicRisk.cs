@@ -244,7 +244,7 @@ namespace IS_TMaRAS.Risks
                 // The pair is updated if a risk row already exists for it, and inserted if not.
                 Risk r = new Risk(at.Asset_Id, at.Asset_Name, at.Threat_Id, at.Threat_Name);
 
-                if (r.ThereIsRisk(DBconnector))
+                if (r.ThereIsRisk(DBconnector, true))
                 {
                     // Results are stored as percentages. When the pair has no scenarios, counter
                     // is 0 and 0/0 gives NaN.
@@ -257,7 +257,7 @@ namespace IS_TMaRAS.Risks
                         r.Fuzzy_Logic_Average_Risk = "-";
                         r.Fuzzy_Logic_Max_Risk = "-";
                     }
-                    r.UpdateFuzzyRisks(DBconnector);
+                    r.UpdateFuzzyRisks(DBconnector, true);
                 }
                 else
                 {
@@ -270,7 +270,7 @@ namespace IS_TMaRAS.Risks
                         r.Fuzzy_Logic_Average_Risk = "-";
                         r.Fuzzy_Logic_Max_Risk = "-";
                     }
-                    r.InsertRisk(DBconnector);
+                    r.InsertRisk(DBconnector, true);
                 }
             }
         }

@@ -1,7 +1,6 @@
 using IS_TMaRAS.Databases;
 using IS_TMaRAS.ObjectClasses;
 using IS_TMaRAS.ThreatModeling;
-using IS_TMaRAS.Users;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

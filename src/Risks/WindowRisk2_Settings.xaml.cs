@@ -2,9 +2,6 @@ using IS_TMaRAS.ObjectClasses;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using IS_TMaRAS.Entities;
-using IS_TMaRAS.Vulnerability;
-using IS_TMaRAS.Users;
 using static System.TimeZoneInfo;
 
 namespace IS_TMaRAS.Risks

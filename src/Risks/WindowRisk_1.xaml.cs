@@ -1,10 +1,7 @@
-using IS_TMaRAS._3.Pop_Up_Windows;
-using IS_TMaRAS.Custom_Elements;
 using IS_TMaRAS.InformationAssetsTree;
 using IS_TMaRAS.ObjectClasses;
 using IS_TMaRAS.Risks;
 using IS_TMaRAS.ThreatModeling;
-using IS_TMaRAS.Vulnerability;
 using System.Windows;
 using System.Windows.Controls;
 
