@@ -1,3 +1,4 @@
+using IS_TMaRAS.ObjectClasses;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -12,55 +13,6 @@ namespace IS_TMaRAS.Databases
     class FSTEC_Vulnerabilities_ViewModel : INotifyPropertyChanged
     {
         private SQLLiteDB_Connector DBconnector;
-        public class Field_Value : INotifyPropertyChanged
-        {
-            private string field;
-            private string value;
-            public event PropertyChangedEventHandler PropertyChanged;
-            public void OnPropertyChanged([CallerMemberName] string prop = "")
-            {
-                if (PropertyChanged != null)
-                {
-                    PropertyChanged(this, new PropertyChangedEventArgs(prop));
-                }
-            }
-            public string Field 
-            {
-                get => field;
-                set
-                {
-                    field = value;
-                    OnPropertyChanged("Field");
-                }
-            }
-            public string Value
-            {
-                get => value;
-                set
-                {
-                    this.value = value;
-                    OnPropertyChanged("Value");
-                }
-            }
-            public Field_Value(string field, string value)
-            {
-                Field = field;
-                Value = value;
-            }
-            /// <summary>
-            /// Builds one empty entry per column, in column order; later code relies on this order
-            /// matching the value arrays by index.
-            /// </summary>
-            public static System.Collections.ObjectModel.ObservableCollection<Field_Value> GetFieldsList(System.Data.DataTable dt)
-            {
-                System.Collections.ObjectModel.ObservableCollection<Field_Value> result = new System.Collections.ObjectModel.ObservableCollection<Field_Value>();
-                foreach (DataColumn column in dt.Columns)
-                {
-                    result.Add(new Field_Value(column.ColumnName, ""));
-                }
-                return result;
-            }
-        }
 
         private System.Collections.ObjectModel.ObservableCollection<Field_Value> field_Value_Collection;
         public FSTEC_Vulnerabilities_ViewModel()
