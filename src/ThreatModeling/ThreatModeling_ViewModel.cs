@@ -1,7 +1,6 @@
 using IS_TMaRAS.Databases;
 using IS_TMaRAS.InformationAssetsTree;
 using IS_TMaRAS.ObjectClasses;
-using IS_TMaRAS.ObjectClasses.Assets;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
