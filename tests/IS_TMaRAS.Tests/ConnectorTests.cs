@@ -41,7 +41,7 @@ namespace IS_TMaRAS.Tests
             Assert.Single(Db.FindRowQuery("MaterialResources", Pars, new[] { "%оут%", "", "", "", "", "", "", "", "" }).Rows);
 
             Assert.True(Db.DeleteQuery("MaterialResources", Pars, byOwner));
-            Assert.Equal("M1", Assert.Single(Db.GetTable("MaterialResources").Rows)[1]);
+            Assert.Equal("M1", ((System.Data.DataRow)Assert.Single(Db.GetTable("MaterialResources").Rows))[1]);
         }
 
         [Fact]
