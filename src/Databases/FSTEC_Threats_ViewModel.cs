@@ -23,13 +23,13 @@ namespace IS_TMaRAS.Databases
         /// <returns></returns>
         public ObservableCollection<string> GetSplitSources()
         {
-            // Sources are stored as one string joined with "; ", so after splitting, every item
-            // except the first starts with a space.
-            string[] splitted = SelectedThreat.Source.Split(';');
+            // Sources are stored as one string joined with "; ", so it is split on the whole
+            // separator and no item keeps a leading space.
+            string[] splitted = SelectedThreat.Source.Split("; ");
             ObservableCollection<string> list = new ObservableCollection<string>(splitted);
             for (int i = 0; i < splitted.Length; i++)
             {
-                // Drops empty pieces and single characters, such as the trailing " " that the "; "
+                // Drops empty pieces and single characters, such as the empty piece that the "; "
                 // separator leaves after the last source.
                 if (splitted[i].Length < 2)
                 {
@@ -227,8 +227,8 @@ namespace IS_TMaRAS.Databases
         public void AddSource()
         {
             // Duplicate sources are ignored; the text comes from the combo box's selected
-            // TextBlock, so a null selection throws.
-            if (!Source.Contains(SelectedSourceComboBox.Text))
+            // TextBlock, and with nothing selected nothing is added.
+            if (SelectedSourceComboBox != null && !Source.Contains(SelectedSourceComboBox.Text))
             {
                 Source.Add(SelectedSourceComboBox.Text);
             }

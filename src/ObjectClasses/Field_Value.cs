@@ -21,10 +21,10 @@ namespace IS_TMaRAS.ObjectClasses
         }
         public string Field 
         {
-            get => field;
+            get => this.field;
             set
             {
-                field = value;
+                this.field = value;
                 OnPropertyChanged("Field");
             }
         }
