@@ -227,8 +227,8 @@ namespace IS_TMaRAS.Databases
         public void AddSource()
         {
             // Duplicate sources are ignored; the text comes from the combo box's selected
-            // TextBlock, and with nothing selected nothing is added.
-            if (SelectedSourceComboBox != null && !Source.Contains(SelectedSourceComboBox.Text))
+            // TextBlock, so a null selection throws.
+            if (!Source.Contains(SelectedSourceComboBox.Text))
             {
                 Source.Add(SelectedSourceComboBox.Text);
             }
