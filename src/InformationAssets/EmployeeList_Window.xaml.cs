@@ -291,11 +291,11 @@ namespace IS_TMaRAS.InformationAssets
         {
             try
             {
-                // Values go in Employee column order. The access level is sent empty so it matches
-                // anything, and an unchecked flag is also empty, so it filters nothing rather than
-                // asking for 0.
+                // Values go in Employee column order. The access level and the default seniority "0"
+                // are sent empty so they match anything, and an unchecked flag is also empty, so it
+                // filters nothing rather than asking for 0.
                 List<string[]> pars_n_vals = Employee.ParamsForFindSQL_query(
-                    new string[] { FIO, IdNum, Seniority.ToString(),"",
+                    new string[] { FIO, IdNum, Seniority.Equals("0") ? "" : Seniority,"",
                         ConfidentialInfoFlag ? "1": "",
                         OfficialSecretFlag ? "1" : "",
                         CommercialSecretFlag ? "1" : "",

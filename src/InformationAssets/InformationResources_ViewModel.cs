@@ -181,14 +181,14 @@ namespace IS_TMaRAS.InformationAssets
         {
             Name = "";
             Id = "";
-            // The rating, category and secrecy fields are cleared to null, not "", and the
-            // switches in ResourceFromFields and FindResource treat both the same, as "no value".
+            // The rating fields are cleared to null, not "", and the switches in
+            // ResourceFromFields and FindResource treat both the same, as "no value".
             Recoverability = null;
             Value = null;
             Price = "0";
             Critically = null;
-            Category = null;
-            Secret = null;
+            Category = "";
+            Secret = "";
         }
 
         /// <summary>

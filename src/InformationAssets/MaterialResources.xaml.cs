@@ -186,9 +186,8 @@ namespace IS_TMaRAS.InformationAssets
                         }
                         Secret = SelectedMaterialResource.Secret;
 
-                    // The notice names "SelectedResource", not the property name, and is raised
-                    // only when the selection is not null.
-                    OnPropertyChanged("SelectedResource");
+                    // The notice is raised only when the selection is not null.
+                    OnPropertyChanged("SelectedMaterialResource");
                 }
             }
         }
@@ -315,8 +314,8 @@ namespace IS_TMaRAS.InformationAssets
                         Name, 
                         Id, 
                         Owner, 
-                        Count.Equals("1")?"":Count, 
                         Category, 
+                        Count.Equals("1")?"":Count, 
                         Price.Equals("0")?"":Price, 
                         recoverability, 
                         critically, 
@@ -366,7 +365,7 @@ namespace IS_TMaRAS.InformationAssets
             Count = "1";
             Category = "";
             Price = "0";
-            // The fields are cleared to "", while the information-assets form clears them to null;
+            // The fields are cleared to "", while the information-assets form clears its ratings to null;
             // both count as "unset" in the switches.
             Recoverability = "";
             Critically = "";

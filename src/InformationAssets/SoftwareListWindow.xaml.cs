@@ -55,8 +55,8 @@ namespace IS_TMaRAS.InformationAssets
             }
             set
             {
-                FindSWName();
                 selectedName = value;
+                FindSWName();
                 if ((!SearchResults.Count.Equals(0)) && (!SelectedName.Equals("")))
                     NameListDropDownFlag = true;
                 else
@@ -75,7 +75,7 @@ namespace IS_TMaRAS.InformationAssets
             {
 
                 nameListDropDownFlag = value;
-                OnPropertyChanged("nameListDropDownFlag");
+                OnPropertyChanged("NameListDropDownFlag");
             }
         }
 
@@ -90,7 +90,7 @@ namespace IS_TMaRAS.InformationAssets
             {
 
                 vendorListDropDownFlag = value;
-                OnPropertyChanged("vendorListDropDownFlag");
+                OnPropertyChanged("VendorListDropDownFlag");
             }
         }
 
@@ -409,7 +409,7 @@ namespace IS_TMaRAS.InformationAssets
             }
             if (!double.TryParse(Price, out double price))
             {
-                MessageBox.Show("Введите корректное количество копий");
+                MessageBox.Show("Введите корректную цену");
                 return null;
             }
 
@@ -524,7 +524,7 @@ namespace IS_TMaRAS.InformationAssets
 
             try
             {
-                List<String[]> findParams = Software.ParamsForFindSQL_query(new string[] { Id, SelectedName, Vendor, Version, Copies_num, Price, Sw_type,
+                List<String[]> findParams = Software.ParamsForFindSQL_query(new string[] { Id, SelectedName, Vendor, Version, Copies_num.Equals("1") ? "" : Copies_num, Price.Equals("0") ? "" : Price, Sw_type,
                     Stable_class, Criticality_class, License_type, protectionLvl, reliabilityLvl, 
                     (Open_sourse_flg) ? "1" : "", (Hacked_flg) ? "1" : "" });
                 SoftwareList = Software.ParseFromDataTable(DBconnector.FindRowQuery("SoftwareAssets", findParams[0], findParams[1]));
@@ -548,10 +548,10 @@ namespace IS_TMaRAS.InformationAssets
             Version = "";
             Price = "";
             Copies_num = "";
-            Sw_type = null;
-            Stable_class = null;
-            Criticality_class = null;
-            License_type = null;
+            Sw_type = "";
+            Stable_class = "";
+            Criticality_class = "";
+            License_type = "";
             Protection_lvl = null;
             Reliability_lvl = null;
             Open_sourse_flg = false;
