@@ -140,11 +140,11 @@ namespace IS_TMaRAS.ThreatModeling
         {
             SQLLiteDB_Connector DBconnector = new SQLLiteDB_Connector("FSTEC_Database.db");
 
-            // Column 2 of the stored Asset_Significance row is the old importance. Only the
+            // The stored Significance of the asset is the old importance. Only the
             // difference is applied, so the danger level set on each row keeps its own offset: old
             // importance 2, new 5, Danger_lvl 4 becomes 7. This must run before Asset_Significance
             // is rewritten, or the difference would be 0.
-            int sig = new_Significance - int.Parse(DBconnector.GetRow("Asset_Significance", "Asset_Id", Asset_Id, "*", 100)[2]);
+            int sig = new_Significance - int.Parse(DBconnector.GetColumn("Asset_Significance", new string[] { "@Asset_Id", "@Asset_Name" }, new string[] { Asset_Id, Asset_Name }, "Significance")[0]);
 
             foreach (Asset_Threat_VulnScenario tt in ParseFromDataTable(DBconnector.GetRows("Asset_Threat_Vuln_Scenario", new string[] { "@Asset_Id", "@Asset_Name" },
                 new string[] { Asset_Id, Asset_Name }, new List<string> { "Asset_Id", "Asset_Name" })))
@@ -235,12 +235,13 @@ namespace IS_TMaRAS.ThreatModeling
                 //Получаем важность узла
                 try
                 {
-                    Significance = int.Parse(DBconnector.GetRow("Asset_Significance", "Asset_Id", SelectedNode.Id, "*", 100)[2]);
+                    Significance = int.Parse(DBconnector.GetColumn("Asset_Significance", new string[] { "@Asset_Id", "@Asset_Name" }, new string[] { SelectedNode.Id, SelectedNode.Name }, "Significance")[0]);
                 }
-                catch (ArgumentNullException)
+                catch (ArgumentOutOfRangeException)
                 {
                     DBconnector.InsertRowQuery("Asset_Significance", new string[] { "@Asset_Id", "@Asset_Name", "@Asset_Significance"}, 
                         new string[] { SelectedNode.Id, SelectedNode.Name, "0"});
+                    Significance = 0;
                 }
 
                 //Устанавливаем значения полей для редактирования узла        
@@ -422,13 +423,13 @@ namespace IS_TMaRAS.ThreatModeling
             {
                 if (DBconnector.DeleteQuery("Asset_Threat", Selected_Asset_Threat.ParamsForInsertSQL_query()[0], Selected_Asset_Threat.ParamsForInsertSQL_query()[1]))
                 {
-                    //Обновляем текущий выбранный актив и его угрозы
-                    Asset_Threats.Remove(Selected_Asset_Threat);
-                    // After a threat is removed, its vulnerabilities and scenarios are deleted
-                    // too, matched by asset id, asset name and threat id. Selected_Asset_Threat is
-                    // still read here after Remove, so it must not be cleared before this line.
+                    // With the threat its vulnerabilities and scenarios are deleted too, matched by
+                    // asset id, asset name and threat id. This runs before Remove, because the
+                    // grid's binding clears Selected_Asset_Threat when the item leaves the list.
                     DBconnector.DeleteQuery("Asset_Threat_Vuln_Scenario", new string[] { "@Asset_Id", "@Asset_Name", "@Threat_Id" },
                         new string[] { Selected_Asset_Threat.Asset_Id, Selected_Asset_Threat.Asset_Name, Selected_Asset_Threat.Threat_Id }, new List<string> { "Asset_Id", "Asset_Name", "Threat_Id" });
+                    //Обновляем текущий выбранный актив и его угрозы
+                    Asset_Threats.Remove(Selected_Asset_Threat);
                 }
                 return true;
             }
