@@ -104,8 +104,8 @@ namespace IS_TMaRAS.ThreatModeling
             object[] items = dt.Rows[0].ItemArray;
             foundThreatId = Threat_Id;
             Threat_Name = items[1].ToString();
-            // Источники разбиваются как в FSTEC_Threats_ViewModel.GetSplitSources: куски короче 2 символов отбрасываются
-            PossibleIntruders = new ObservableCollection<string>(items[3].ToString().Split(';').Where(s => s.Length >= 2));
+            // Источники разбиваются как в FSTEC_Threats_ViewModel.GetSplitSources: по "; ", куски короче 2 символов отбрасываются
+            PossibleIntruders = new ObservableCollection<string>(items[3].ToString().Split("; ").Where(s => s.Length >= 2));
             ObservableCollection<string> possible = new ObservableCollection<string>();
             if (items[5].ToString() == "1") possible.Add("Нарушение конфиденциальности");
             if (items[6].ToString() == "1") possible.Add("Нарушение целостности");

@@ -12,7 +12,7 @@ namespace IS_TMaRAS.Tests
     /// </summary>
     public class ThreatModelingTests : DatabaseTest
     {
-        const string Internal = " Внутренний нарушитель со средним потенциалом";
+        const string Internal = "Внутренний нарушитель со средним потенциалом";
 
         void Insert(string table, List<string[]> q) => Assert.True(Db.InsertRowQuery(table, q[0], q[1]));
 
@@ -20,7 +20,7 @@ namespace IS_TMaRAS.Tests
         {
             Insert("MaterialResources", new MaterialResource("Сервер", "M1", "E1", "ПК", 1, 100, 1, 2, "Нет").ParamsForInsertSQL_query());
             foreach (int id in new[] { 6, 7 })
-                Insert("ThreatsList", new IS_Threat(id, "Угроза " + id, "Описание", "Внешний нарушитель с низким потенциалом;" + Internal + "; ", "Сервер", 1, 0, 1).ParamsForInsertSQL_query());
+                Insert("ThreatsList", new IS_Threat(id, "Угроза " + id, "Описание", "Внешний нарушитель с низким потенциалом; " + Internal + "; ", "Сервер", 1, 0, 1).ParamsForInsertSQL_query());
             return new ThreatModeling_ViewModel();
         }
 
