@@ -164,7 +164,7 @@ namespace IS_TMaRAS.Risks
                             {
                                 // The sum of the two parameters is scaled by 8, so P = 3 and D = 5
                                 // give 1.0.
-                                probability = (vuln.P_parameter + vuln.D_parameter) / 8;
+                                probability = (vuln.P_parameter + vuln.D_parameter) / 8.0;
                                 break;
                             }
                     }
@@ -265,7 +265,7 @@ namespace IS_TMaRAS.Risks
                     r.Fuzzy_Logic_Max_Risk = Math.Round((max_Risk * 100), 4).ToString();
                     // This is the same NaN check as on the update path. Both branches must produce
                     // identical text for the same outcome.
-                    if (r.Fuzzy_Logic_Average_Risk.Equals("не число"))
+                    if (r.Fuzzy_Logic_Average_Risk.Equals("не\u00A0число"))
                     {
                         r.Fuzzy_Logic_Average_Risk = "-";
                         r.Fuzzy_Logic_Max_Risk = "-";

@@ -93,7 +93,7 @@ namespace IS_TMaRAS.Risks
             }
             // When this lookup returns no rows, the default variable names are used. Otherwise the
             // stored names are read per type.
-            if (DBconnector.GetRow("FuzzyLogicSettings", "Type", "", "Type").Length == 0)
+            if (DBconnector.GetRow("FuzzyLogicSettings", "Type", "", "Type")[0] == null)
             {
                 ThreatVariable = "Критичность";
                 VulnVariable = "Вероятность (статистич.)";
@@ -278,6 +278,7 @@ namespace IS_TMaRAS.Risks
             public AccessorFunction(string variable_type, string term_set, string accessorFunctionType, string param_a, string param_b, string param_c, string param_d)
             {
                 Variable_type = variable_type;
+                AccessorFunctionTypes = new List<string>() { "треугольная", "трапециевидная" };
                 Term_set = term_set;
                 AccessorFunctionType = accessorFunctionType;
                 Param_a = param_a;

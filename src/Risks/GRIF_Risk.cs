@@ -67,20 +67,20 @@ namespace IS_TMaRAS.Risks
             }
             foreach (var Id in AssetRisks.Keys)
             {
-                // Rounded to 5 decimals before scaling, so the stored percentage keeps at most 3
-                // decimals.
+                // Rounded to 5 decimals, and again to 3 after scaling, so the stored percentage
+                // keeps at most 3 decimals and no floating-point noise.
                 var Risk_ = Math.Round(1 - AssetRisks[Id],5);
                 var Constructed_Risk = new Risk(Id, AssetNames[Id]);
                 // Updates the row when one exists and inserts otherwise, so each asset keeps a
                 // single row across repeated runs.
                 if (Constructed_Risk.ThereIsRisk(DBconnector, false))
                 {
-                    Constructed_Risk.GRIF_general_risk = (Risk_ * 100).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(Risk_ * 100, 3).ToString();
                     Constructed_Risk.UpdateGeneralGRIFRisk(DBconnector, false);
                 }
                 else
                 {
-                    Constructed_Risk.GRIF_general_risk = (Risk_ * 100).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(Risk_ * 100, 3).ToString();
                     Constructed_Risk.InsertRisk(DBconnector, false);
                 }
             }
@@ -113,19 +113,19 @@ namespace IS_TMaRAS.Risks
                         bufer_risk = bufer_risk * (1 - ((double.Parse(Asset_Threat.Crit_lvl) / 100) *  v));
                     }
                 }
-                // Rounding to 4 decimals before scaling leaves at most 2 decimals in the stored
-                // percentage.
+                // Rounded to 4 decimals, and again to 2 after scaling, so the stored percentage
+                // keeps at most 2 decimals and no floating-point noise.
                 var temp = 1 - Math.Round(bufer_risk, 4);
                 //Если там уже были расчеты то обновляем
                 var Constructed_Risk = new Risk(Asset_Threat.Asset_Id, Asset_Threat.Asset_Name, Asset_Threat.Threat_Id, Asset_Threat.Threat_Name);
                 if (Constructed_Risk.ThereIsRisk(DBconnector, true))
                 {
-                    Constructed_Risk.GRIF_general_risk = (temp * 100).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(temp * 100, 2).ToString();
                     Constructed_Risk.UpdateGeneralGRIFRisk(DBconnector, true);
                 }
                 else
                 {
-                    Constructed_Risk.GRIF_general_risk = (temp * 100).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(temp * 100, 2).ToString();
                     Constructed_Risk.InsertRisk(DBconnector, true);
                 }
             }

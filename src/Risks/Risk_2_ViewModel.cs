@@ -69,10 +69,8 @@ namespace IS_TMaRAS.Risks
                 {
                     if (!value.Equals(""))
                     {
+                        // The stored value is already a percentage, as in the first view.
                         double res = double.Parse(value);
-                        // Unlike the first view, this one multiplies the stored value by 100
-                        // before showing it as a percentage.
-                        res = res * 100;
                         selectedAssetRisk = res.ToString() + "%";
                     }
                     else
