@@ -20,8 +20,9 @@ namespace IS_TMaRAS.InformationAssetsTree
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            TreeView.ItemsSource = InformationAssets_ViewModel.Nodes;
-
+            // Обновить: заново строим оба вида дерева из БД
+            InformationAssets_ViewModel.Nodes = InformationAssets_ViewModel.GetTree(InformationAssets_ViewModel.TreeViewType);
+            InformationAssets_ViewModel.Second_Nodes = InformationAssets_ViewModel.GetTree(!InformationAssets_ViewModel.TreeViewType);
         }
 
 

@@ -134,8 +134,8 @@ namespace IS_TMaRAS.InformationAssetsTree
             {
                 case 1: //Resource
                     // Information and software can only hang under a material asset node, which is
-                    // the only kind that sets MaterialResource.
-                    if (SelectedNode.MaterialResource == null)
+                    // the only kind that sets MaterialResource; no selected node gets the same message.
+                    if (SelectedNode?.MaterialResource == null)
                     {
                         MessageBox.Show("Информационный ресурс можно добавить только в материальный актив!");
                         return false;
@@ -169,7 +169,7 @@ namespace IS_TMaRAS.InformationAssetsTree
                     MessageBox.Show("Не найдено указанного информационного ресурса!");
                     break;
                 case 2: //Software
-                    if (SelectedNode.MaterialResource == null)
+                    if (SelectedNode?.MaterialResource == null)
                     {
                         MessageBox.Show("ПО можно добавить только в материальный актив!");
                         return false;
@@ -235,9 +235,9 @@ namespace IS_TMaRAS.InformationAssetsTree
                 // well as both names and ids.
                 if (this.DBconnector.DeleteQuery("MaterAsset_OtherAssets", materialAsset_OtherAsset.ParamsForInsertSQL_query()[0], materialAsset_OtherAsset.ParamsForInsertSQL_query()[1]))
                 {
-                    // Only the current layout is rebuilt; Second_Nodes keeps its old contents
-                    // until the next rebuild.
+                    // Both layouts are rebuilt, so switching afterwards shows the change too.
                     Nodes = GetTree(TreeViewType);
+                    Second_Nodes = GetTree(!TreeViewType);
                 }
                 // True is returned even when DeleteQuery reports nothing deleted; only an
                 // exception gives false.
@@ -255,9 +255,9 @@ namespace IS_TMaRAS.InformationAssetsTree
             // the caller.
             if (this.DBconnector.InsertRowQuery("MaterAsset_OtherAssets", materialAsset_OtherAsset.ParamsForInsertSQL_query()[0], materialAsset_OtherAsset.ParamsForInsertSQL_query()[1]))
             {
-                // As with delete, only Nodes is rebuilt, so toggling the view afterwards shows the
-                // other layout as it was before the change.
+                // As with delete, both layouts are rebuilt.
                 Nodes = GetTree(TreeViewType);
+                Second_Nodes = GetTree(!TreeViewType);
             }
             // Returns true whatever the insert result was.
             return true;
@@ -345,9 +345,8 @@ namespace IS_TMaRAS.InformationAssetsTree
             {
                 selectedNode = value;
 
-                // The selected node is read without a null check, so clearing the selection throws
-                // here.
-                switch (SelectedNode.NodeType())
+                // A cleared selection (null, as after the tree is rebuilt) falls to default.
+                switch (SelectedNode?.NodeType())
                 {
                     case "Employee":
                         // Column names and the value array are paired by position, so column order
@@ -369,8 +368,8 @@ namespace IS_TMaRAS.InformationAssetsTree
                         this.SelectedNodeField_Values = Field_Value.GetFieldsList(DBconnector.GetColumnNames("SoftwareAssets").ToArray(), SelectedNode.Software.ParamsForInsertSQL_query()[1]);
                         DeleteEnabled = true;
                         break;
-                    // For an unknown node type the previous field list and delete state are left
-                    // as they were.
+                    // For no node or an unknown node type the previous field list and delete state
+                    // are left as they were.
                     default:
                         break;
                 }
