@@ -27,9 +27,9 @@ namespace IS_TMaRAS.Risks
                 }
                 try
                 {
-                    // Index 2 of an AssetRisks row is GRIF_general_risk, following the per-asset
-                    // column order used when parsing.
-                    SelectedAssetRisk = DBconnector.GetRow("AssetRisks", "Asset_Id", SelectedNode.Id, "*")[2];
+                    // GRIF_general_risk of the asset, found by its exact id and name; with no row
+                    // the value is null and the label stays empty.
+                    SelectedAssetRisk = DBconnector.GetColumn("AssetRisks", new string[] { "@Asset_Id", "@Asset_Name" }, new string[] { SelectedNode.Id, SelectedNode.Name }, "GRIF_general_risk").FirstOrDefault();
                 }
                 catch (ArgumentNullException)
                 {

@@ -24,8 +24,8 @@ namespace IS_TMaRAS.Risks
                 }
                 try
                 {
-                    // Index 2 is GRIF_general_risk in the per-asset column order.
-                    SelectedAssetRisk = DBconnector.GetRow("AssetRisks", "Asset_Id", SelectedNode.Id, "*")[2];
+                    // GRIF_general_risk of the asset, found by its exact id and name; null without a row.
+                    SelectedAssetRisk = DBconnector.GetColumn("AssetRisks", new string[] { "@Asset_Id", "@Asset_Name" }, new string[] { SelectedNode.Id, SelectedNode.Name }, "GRIF_general_risk").FirstOrDefault();
                 }
                 catch (ArgumentNullException)
                 {

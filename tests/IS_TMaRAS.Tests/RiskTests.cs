@@ -19,11 +19,11 @@ namespace IS_TMaRAS.Tests
     {
         void Insert(string table, List<string[]> p) => Assert.True(Db.InsertRowQuery(table, p[0], p[1]));
 
-        void Threat(string threatId, string crit, string significance = "2") =>
-            Insert("Asset_Threat", new Asset_Threat("M1", "Сервер", threatId, "Угроза " + threatId, "Внешний нарушитель", "Нарушение целостности", crit, "0,5", 2, significance).ParamsForInsertSQL_query());
+        void Threat(string threatId, string crit, string significance = "2", string asset = "M1") =>
+            Insert("Asset_Threat", new Asset_Threat(asset, "Сервер", threatId, "Угроза " + threatId, "Внешний нарушитель", "Нарушение целостности", crit, "0,5", 2, significance).ParamsForInsertSQL_query());
 
-        void Scenario(string threatId, string id, int p, int d, double probability) =>
-            Insert("Asset_Threat_Vuln_Scenario", new Asset_Threat_VulnScenario("M1", "Сервер", threatId, "Угроза " + threatId, id, "Уязвимость", "Вендор", "Уязвимость", p, d, probability, probability, p + d + 2, 2).ParamsForInsertSQL_query());
+        void Scenario(string threatId, string id, int p, int d, double probability, string asset = "M1") =>
+            Insert("Asset_Threat_Vuln_Scenario", new Asset_Threat_VulnScenario(asset, "Сервер", threatId, "Угроза " + threatId, id, "Уязвимость", "Вендор", "Уязвимость", p, d, probability, probability, p + d + 2, 2).ParamsForInsertSQL_query());
 
         ObservableCollection<Risk> ThreatRisks() => Risk.ParseFromDataTable(Db.GetTable("AssetThreatRisks"), true);
         ObservableCollection<Risk> AssetRisks() => Risk.ParseFromDataTable(Db.GetTable("AssetRisks"), false);
@@ -77,18 +77,22 @@ namespace IS_TMaRAS.Tests
         [Fact]
         public void ChoosingAnAssetShowsItsRiskAndThreatsInBothWindows()
         {
-            Insert("MaterialResources", new MaterialResource("Сервер", "M1", "E1", "ПК", 1, 100, 1, 2, "Нет").ParamsForInsertSQL_query());
-            Threat("6", "37");
-            Scenario("6", "CVE-1", 1, 2, 1);
+            // Id 1 is a substring of id 10, whose row is read last: asset 1 must still show its own risk.
+            foreach (var (asset, crit) in new[] { ("1", "37"), ("10", "90") })
+            {
+                Insert("MaterialResources", new MaterialResource("Сервер", asset, "E1", "ПК", 1, 100, 1, 2, "Нет").ParamsForInsertSQL_query());
+                Threat("6", crit, asset: asset);
+                Scenario("6", "CVE-1", 1, 2, 1, asset);
+            }
 
             var vm1 = new Risk_1_ViewModel();
-            vm1.SelectedNode = vm1.Nodes[0];
+            vm1.SelectedNode = vm1.Nodes.First(n => n.Id == "1");
             Assert.Equal("37%", vm1.SelectedAssetRisk);
-            Assert.Equal("6", Assert.Single(vm1.Risks).Threat_Id);
-            Assert.Equal("M1", vm1.SelectedNodeField_Values[1].Value);
+            Assert.Equal("37", Assert.Single(vm1.Risks).GRIF_general_risk);
+            Assert.Equal("1", vm1.SelectedNodeField_Values[1].Value);
 
             var vm2 = new Risk_2_ViewModel();
-            vm2.SelectedNode = vm2.Nodes[0];
+            vm2.SelectedNode = vm2.Nodes.First(n => n.Id == "1");
             Assert.Equal("37%", vm2.SelectedAssetRisk);
             Assert.Equal("6", Assert.Single(vm2.Risks).Threat_Id);
         }
