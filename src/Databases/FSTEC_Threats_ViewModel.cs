@@ -57,9 +57,8 @@ namespace IS_TMaRAS.Databases
             {
                 foreach (var threat in Threats)
                 {
-                    // In change mode the id check is skipped entirely, so changing a threat's id
-                    // onto another threat's id is not caught.
-                    if (id == threat.Id && ChangeMode == false)
+                    // In change mode only the selected threat itself may keep the id.
+                    if (id == threat.Id && (ChangeMode == false || threat != SelectedThreat))
                     {
                         MessageBox.Show("Идентификатор занят");
                         return null;
@@ -227,8 +226,8 @@ namespace IS_TMaRAS.Databases
         public void AddSource()
         {
             // Duplicate sources are ignored; the text comes from the combo box's selected
-            // TextBlock, so a null selection throws.
-            if (!Source.Contains(SelectedSourceComboBox.Text))
+            // TextBlock, and with nothing chosen nothing is added.
+            if (SelectedSourceComboBox != null && !Source.Contains(SelectedSourceComboBox.Text))
             {
                 Source.Add(SelectedSourceComboBox.Text);
             }

@@ -128,12 +128,13 @@ namespace IS_TMaRAS.Databases
             try
             {
                 // Rows are matched on every column value of the selected vulnerability. A
-                // connector result of false still returns true; only an exception gives false.
+                // connector result of false, like an exception, gives false.
                 if (DBconnector.DeleteQuery("VulnsList", SelectedVulnerability.ParamsForInsertSQL_query()[0], SelectedVulnerability.ParamsForInsertSQL_query()[1], null))
                 {
                     Vulnerabilities.Remove(SelectedVulnerability);
+                    return true;
                 }
-                return true;
+                return false;
             }
             catch
             {
@@ -146,14 +147,15 @@ namespace IS_TMaRAS.Databases
             try
             {
                 // The old values of the selected row select what to update and the editor values
-                // supply the new ones. The list entry is swapped only when the connector reports
-                // success.
+                // supply the new ones. The list entry is swapped, and true returned, only when the
+                // connector reports success.
                 if (DBconnector.UpdateQuery("VulnsList", SelectedVulnerability.ParamsForInsertSQL_query()[0], SelectedVulnerability.ParamsForInsertSQL_query()[1], ParseVulnerability().ParamsForUpdateSQL_query()[0], ParseVulnerability().ParamsForUpdateSQL_query()[1]))
                 {
                     Vulnerabilities.Remove(SelectedVulnerability);
                     Vulnerabilities.Add(ParseVulnerability());
+                    return true;
                 }
-                return true;
+                return false;
             }
             catch
             {

@@ -112,8 +112,8 @@ namespace IS_TMaRAS.Databases
         }
 
         /// <summary>
-        /// Returns the values of the last row read, since each Read overwrites the same array. With
-        /// no matching rows it returns an array of FieldCount nulls.
+        /// Returns the values of the last row read as text, since each Read overwrites the same
+        /// array. With no matching rows it returns an array of FieldCount nulls.
         /// </summary>
         public string[] GetRow(string tableName, string columnNameSearch, string value = "", string columnNameFind = "*", int limit = 100)
         {
@@ -143,10 +143,13 @@ namespace IS_TMaRAS.Databases
                 using (var reader = command.ExecuteReader())
                 {
                     row_data = new string[reader.FieldCount];
+                    // Values are read as objects and turned into text, since a number or NULL
+                    // cannot be stored into a string array.
+                    object[] values = new object[reader.FieldCount];
                     while (reader.Read())
                     {
-                        reader.GetValues(row_data);
-
+                        reader.GetValues(values);
+                        row_data = Array.ConvertAll(values, v => v.ToString());
                     }
                 }
                 Connection.Close();
@@ -548,11 +551,16 @@ namespace IS_TMaRAS.Databases
                 Connection.Open();
                 SqliteCommand command = new SqliteCommand(query_string, Connection);
 
+                // Old and new parameters are bound in separate loops, so the two lists may differ in
+                // length.
                 for (int i = 0; i < old_parameters.Length; i++)
                 {
                     SqliteParameter parameter_or = new SqliteParameter(old_parameters[i], old_values[i]);
                     command.Parameters.Add(parameter_or);
+                }
 
+                for (int i = 0; i < new_parameters.Length; i++)
+                {
                     SqliteParameter parameter_new = new SqliteParameter(new_parameters[i], new_values[i]);
                     command.Parameters.Add(parameter_new);
                 }
@@ -564,11 +572,10 @@ namespace IS_TMaRAS.Databases
 
                 try
                 {
-                    // The number of affected rows is not checked, so an update that matches no row
-                    // still returns true.
-                    command.ExecuteNonQuery();
+                    // An update that matches no row returns false.
+                    int updated = command.ExecuteNonQuery();
                     Connection.Close();
-                    return true;
+                    return updated > 0;
                 }
                 catch (Microsoft.Data.Sqlite.SqliteException e)//Возникающая экспешшн при попытке добавления строки с уже существующим первичным ключом
                 {
@@ -639,9 +646,9 @@ namespace IS_TMaRAS.Databases
 
                 try
                 {
-                    command.ExecuteNonQuery();
+                    int updated = command.ExecuteNonQuery();
                     Connection.Close();
-                    return true;
+                    return updated > 0;
                 }
                 catch (Microsoft.Data.Sqlite.SqliteException e)//Возникающая экспешшн при попытке добавления строки с уже существующим первичным ключом
                 {
@@ -691,11 +698,10 @@ namespace IS_TMaRAS.Databases
 
                 try
                 {
-                    // The number of deleted rows is not checked. A delete that matches nothing
-                    // still returns true.
-                    command.ExecuteNonQuery();
+                    // A delete that matches nothing returns false.
+                    int deleted = command.ExecuteNonQuery();
                     Connection.Close();
-                    return true;
+                    return deleted > 0;
                 }
                 catch (Microsoft.Data.Sqlite.SqliteException e)//Возникающая экспешшн при попытке добавления строки с уже существующим первичным ключом
                 {

@@ -198,13 +198,13 @@ namespace IS_TMaRAS.InformationAssets
             }
         }
         /// <summary>
-        /// Returns null after showing a message when input is invalid. The id check only runs in
-        /// add mode, so an update keeps its own id without it being reported as taken.
+        /// Returns null after showing a message when input is invalid. In edit mode the selected
+        /// employee's own id is not reported as taken.
         /// </summary>
         public Employee EmployeeFromFields(bool AddMode = true)
         {
             if (FIO.Equals("")) { MessageBox.Show("Введите ФИО"); return null; }
-            if (FunctionalClasses.IDCheck.Check(IdNum) && AddMode) { MessageBox.Show("Инв. номер занят"); return null; }
+            if (FunctionalClasses.IDCheck.Check(IdNum) && (AddMode || IdNum != SelectedEmployee.IdNum)) { MessageBox.Show("Инв. номер занят"); return null; }
             if (!int.TryParse(Seniority, out int seniority))
             { MessageBox.Show("Заполните поле стажа"); return null; }
             else

@@ -138,8 +138,8 @@ namespace IS_TMaRAS.InformationAssets
                 {
                     Name = SelectedInformationResource.Name;
                     Id = SelectedInformationResource.Id;
-                    // A rating outside 1..3 matches no case and the field keeps the text from the
-                    // previously chosen row.
+                    // A rating outside 1..3, such as 0 for an entry saved without one, clears the
+                    // field as ClearFields does.
                     switch (SelectedInformationResource.Recoverability)
                     {
                         case 1:
@@ -148,6 +148,8 @@ namespace IS_TMaRAS.InformationAssets
                             Recoverability = "Средняя"; break;
                         case 3:
                             Recoverability = "Высокая"; break;
+                        default:
+                            Recoverability = null; break;
                     }
                     switch (SelectedInformationResource.Value)
                     {
@@ -157,6 +159,8 @@ namespace IS_TMaRAS.InformationAssets
                             Value = "Средняя"; break;
                         case 3:
                             Value = "Высокая"; break;
+                        default:
+                            Value = null; break;
                     }
                     Price = SelectedInformationResource.Price.ToString();
                     switch (SelectedInformationResource.Critically)
@@ -167,6 +171,8 @@ namespace IS_TMaRAS.InformationAssets
                             Critically = "Средняя"; break;
                         case 3:
                             Critically = "Высокая"; break;
+                        default:
+                            Critically = null; break;
                     }
                     Category = SelectedInformationResource.Category;
                     Secret = SelectedInformationResource.Secret;

@@ -174,6 +174,8 @@ namespace IS_TMaRAS.InformationAssets
                                 Recoverability = "Средняя"; break;
                             case 3:
                                 Recoverability = "Высокая"; break;
+                            default:
+                                Recoverability = ""; break;
                         }
                         switch (SelectedMaterialResource.Critically)
                         {
@@ -183,6 +185,8 @@ namespace IS_TMaRAS.InformationAssets
                                 Critically = "Средняя"; break;
                             case 3:
                                 Critically = "Высокая"; break;
+                            default:
+                                Critically = ""; break;
                         }
                         Secret = SelectedMaterialResource.Secret;
 

@@ -238,10 +238,10 @@ namespace IS_TMaRAS.InformationAssetsTree
                     // Both layouts are rebuilt, so switching afterwards shows the change too.
                     Nodes = GetTree(TreeViewType);
                     Second_Nodes = GetTree(!TreeViewType);
+                    return true;
                 }
-                // True is returned even when DeleteQuery reports nothing deleted; only an
-                // exception gives false.
-                return true;
+                // False when DeleteQuery reports nothing deleted, as on an exception.
+                return false;
             }
             catch
             {
@@ -258,9 +258,9 @@ namespace IS_TMaRAS.InformationAssetsTree
                 // As with delete, both layouts are rebuilt.
                 Nodes = GetTree(TreeViewType);
                 Second_Nodes = GetTree(!TreeViewType);
+                return true;
             }
-            // Returns true whatever the insert result was.
-            return true;
+            return false;
         }
         #endregion
 

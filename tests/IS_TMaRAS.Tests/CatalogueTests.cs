@@ -63,6 +63,12 @@ namespace IS_TMaRAS.Tests
             var changed = V1.Take(7).Append("Критический").ToArray();
             Assert.Equal(new[] { V2, changed }, vm.Vulnerabilities.Select(Values));
             Assert.Equal(new[] { changed, V2 }, VulnRows());
+
+            // An id that another vulnerability holds is refused and nothing changes
+            vm.SelectedVulnerability = vm.Vulnerabilities[1];
+            vm.Field_Value_Collection[0].Value = V2[0];
+            Assert.False(vm.UpdateVulnerability());
+            Assert.Equal(new[] { changed, V2 }, VulnRows());
         }
 
         [Fact]
@@ -84,6 +90,11 @@ namespace IS_TMaRAS.Tests
             Assert.True(vm.DeleteVulnerability());
             Assert.Equal(V2, Values(Assert.Single(vm.Vulnerabilities)));
             Assert.Equal(new[] { V2 }, VulnRows());
+
+            // A row that is already gone (deleted from another window) is not reported as deleted
+            vm.SelectedVulnerability = vm.Vulnerabilities[0];
+            Db.ClearTableQuery("VulnsList");
+            Assert.False(vm.DeleteVulnerability());
         }
 
         [Fact]

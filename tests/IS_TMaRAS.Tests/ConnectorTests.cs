@@ -24,6 +24,8 @@ namespace IS_TMaRAS.Tests
             Assert.Equal("M2", Db.GetRow("MaterialResources", "Название", "утб")[1]);
             Assert.Equal(new string[9], Db.GetRow("MaterialResources", "Название", "Стол"));
             Assert.Equal("M2", Db.GetRow("MaterialResources", "*")[1]);
+            // A whole-number column (here rowid) comes back as text too
+            Assert.Equal("2", Db.GetRow("MaterialResources", "Название", "утб", "rowid")[0]);
         }
 
         [Fact]
@@ -51,6 +53,17 @@ namespace IS_TMaRAS.Tests
             Assert.False(Db.InsertRowQuery("MaterialResources", Pars, new[] { "Другой", "M1", "E1", "ПК", "1", "1", "1", "1", "Нет" }));
             Assert.False(Db.InsertRowQuery("MaterialResources", Pars, new[] { "Мало значений" }));
             Assert.Single(Db.GetTable("MaterialResources").Rows);
+        }
+
+        [Fact]
+        public void UpdateBindsEveryNewValueAndReportsARowItDidNotFind()
+        {
+            Insert("Сервер", "M1", "E1");
+            // One key, several new columns
+            Assert.True(Db.UpdateQuery("MaterialResources", new[] { "@Name" }, new[] { "Сервер" }, new[] { "@U_Name", "@U_Id" }, new[] { "Сервер", "M9" }));
+            Assert.Equal(new List<string> { "M9" }, Db.GetColumn("MaterialResources", "Идентификационный номер"));
+            Assert.False(Db.UpdateQuery("MaterialResources", new[] { "@Name" }, new[] { "Стол" }, new[] { "@U_Name" }, new[] { "Шкаф" }));
+            Assert.False(Db.DeleteQuery("MaterialResources", new[] { "@Name" }, new[] { "Стол" }));
         }
     }
 }

@@ -62,6 +62,26 @@ namespace IS_TMaRAS.Tests
         }
 
         [Fact]
+        public void AnEntrySavedWithoutRatingsShowsNoRatingWords()
+        {
+            Insert("Resources", R1.ParamsForInsertSQL_query());
+            Insert("Resources", new InformationResource("Без оценок", "R0", 0, 0, 10, 0, "", "").ParamsForInsertSQL_query());
+            Insert("MaterialResources", M1.ParamsForInsertSQL_query());
+            Insert("MaterialResources", new MaterialResource("Без оценок", "M0", "E1", "ПК", 1, 10, 0, 0, "Нет").ParamsForInsertSQL_query());
+
+            var rv = new InformationResources_ViewModel();
+            rv.SelectedInformationResource = rv.InfoResList[0];
+            rv.SelectedInformationResource = rv.InfoResList[1];
+            // Unset, as ClearFields leaves them, so a change stores 0 again
+            Assert.Equal(new string[3], new[] { rv.Recoverability, rv.Value, rv.Critically });
+
+            var mv = new MaterialResources_ViewModel();
+            mv.SelectedMaterialResource = mv.MaterialResList[0];
+            mv.SelectedMaterialResource = mv.MaterialResList[1];
+            Assert.Equal(new[] { "", "" }, new[] { mv.Recoverability, mv.Critically });
+        }
+
+        [Fact]
         public void DeleteRemovesOnlyTheSelectedRow()
         {
             Seed();
