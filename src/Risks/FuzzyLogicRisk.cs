@@ -222,7 +222,8 @@ namespace IS_TMaRAS.Risks
                         double highMax = MaxOperator(high.ToArray());
 
                         //Defuzzication
-                        double risk = ((lowMax * 0.33) + (mediumMax * 0.66) + (highMax * 0.99)) / (lowMax + mediumMax + highMax);
+                        // When no rule fires all three maxima are 0, and the risk is 0 rather than 0/0.
+                        double risk = (lowMax + mediumMax + highMax) == 0 ? 0 : ((lowMax * 0.33) + (mediumMax * 0.66) + (highMax * 0.99)) / (lowMax + mediumMax + highMax);
 
                         //Запись в таблицу
                         DBconnector.InsertRowQuery("AssetThreatVulnFuzzyLogicRisk",
@@ -250,9 +251,9 @@ namespace IS_TMaRAS.Risks
                     // is 0 and 0/0 gives NaN.
                     r.Fuzzy_Logic_Average_Risk = Math.Round((risksSum / counter) * 100, 4).ToString();
                     r.Fuzzy_Logic_Max_Risk = Math.Round((max_Risk * 100), 4).ToString();
-                    // This compares against the current culture's text for NaN, so that a pair
-                    // with no usable scenarios is shown as "-".
-                    if (r.Fuzzy_Logic_Average_Risk.Equals("не\u00A0число"))
+                    // A NaN average, whatever the culture's text for it, marks a pair with no
+                    // scenarios, and it is shown as "-".
+                    if (double.IsNaN(risksSum / counter))
                     {
                         r.Fuzzy_Logic_Average_Risk = "-";
                         r.Fuzzy_Logic_Max_Risk = "-";
@@ -265,7 +266,7 @@ namespace IS_TMaRAS.Risks
                     r.Fuzzy_Logic_Max_Risk = Math.Round((max_Risk * 100), 4).ToString();
                     // This is the same NaN check as on the update path. Both branches must produce
                     // identical text for the same outcome.
-                    if (r.Fuzzy_Logic_Average_Risk.Equals("не\u00A0число"))
+                    if (double.IsNaN(risksSum / counter))
                     {
                         r.Fuzzy_Logic_Average_Risk = "-";
                         r.Fuzzy_Logic_Max_Risk = "-";

@@ -102,7 +102,7 @@ namespace IS_TMaRAS.Risks
         public string TotalRisk { get => totalrisk;
             set {
                 totalrisk = value;
-                OnPropertyChanged("Totalrisk");
+                OnPropertyChanged("TotalRisk");
             }
         }
 
@@ -122,6 +122,7 @@ namespace IS_TMaRAS.Risks
         {
             GRIF_Risk.CalculateAll_General_AssetThreatRisks();
             GRIF_Risk.CalculateAll_General_AssetRisks();
+            TotalRisk = GRIF_Risk.Calculate_Total_Risks().ToString() + "%";
             if (SelectedNode != null)
             {
                 // Assigning the node to itself reruns the setter, which reloads this asset's risk

@@ -28,8 +28,8 @@ namespace IS_TMaRAS.Risks
 
         private void Calculate_Click(object sender, RoutedEventArgs e)
         {
-            // Recalculates both per-threat and per-asset risks and refreshes the selected node.
-            // The total shown at the top is computed only when the window opens.
+            // Recalculates both per-threat and per-asset risks and the total, and refreshes the
+            // selected node.
             Risk_1_ViewModel.CalculateRisks();
         }
     }

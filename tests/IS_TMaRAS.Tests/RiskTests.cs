@@ -4,6 +4,7 @@ using IS_TMaRAS.ThreatModeling;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 using AF = IS_TMaRAS.Risks.FuzzyRiskSettings_ViewModel.AccessorFunction;
@@ -72,6 +73,7 @@ namespace IS_TMaRAS.Tests
             vm.CalculateRisks();
             Assert.Equal(new[] { "64", "10" }, ThreatRisks().Select(r => r.GRIF_general_risk));
             Assert.Equal("67,6", Assert.Single(AssetRisks()).GRIF_general_risk);
+            Assert.Equal("67,6%", vm.TotalRisk);
         }
 
         [Fact]
@@ -197,12 +199,29 @@ namespace IS_TMaRAS.Tests
         public void APairWithNoScenariosGetsADashOnInsertAndOnUpdate()
         {
             Threat("6", "80");
-            for (int run = 0; run < 2; run++)
+            foreach (var culture in new[] { "ru-RU", "en-US" })
             {
-                new FuzzyLogicRisk().CalculateAll_Fuzzy_AssetThreatRisks();
-                var risk = Assert.Single(ThreatRisks());
-                Assert.Equal(new[] { "-", "-" }, new[] { risk.Fuzzy_Logic_Average_Risk, risk.Fuzzy_Logic_Max_Risk });
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                Db.ClearTableQuery("AssetThreatRisks");
+                for (int run = 0; run < 2; run++)
+                {
+                    new FuzzyLogicRisk().CalculateAll_Fuzzy_AssetThreatRisks();
+                    var risk = Assert.Single(ThreatRisks());
+                    Assert.Equal(new[] { "-", "-" }, new[] { risk.Fuzzy_Logic_Average_Risk, risk.Fuzzy_Logic_Max_Risk });
+                }
             }
+        }
+
+        [Fact]
+        public void AScenarioThatFiresNoRuleCountsAsNoRisk()
+        {
+            // No settings saved: no membership function, so no rule fires for the scenario.
+            Threat("6", "80");
+            Scenario("6", "CVE-1", 1, 2, 0.5);
+            new FuzzyLogicRisk().CalculateAll_Fuzzy_AssetThreatRisks();
+            Assert.Equal("0", Db.GetTable("AssetThreatVulnFuzzyLogicRisk").Rows[0]["FuzzyLogicRisk"].ToString());
+            var risk = Assert.Single(ThreatRisks());
+            Assert.Equal(new[] { "0", "0" }, new[] { risk.Fuzzy_Logic_Average_Risk, risk.Fuzzy_Logic_Max_Risk });
         }
     }
 }
