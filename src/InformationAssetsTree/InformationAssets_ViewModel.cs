@@ -39,7 +39,7 @@ namespace IS_TMaRAS.InformationAssetsTree
             ObservableCollection<MaterialResource> materialResources = MaterialResource.ParseFromDataTable(this.DBconnector.GetTable("MaterialResources"));
             ObservableCollection<InformationResource> informationResources = InformationResource.ParseFromDataTable(this.DBconnector.GetTable("Resources"));
             ObservableCollection<Software> softwares = Software.ParseFromDataTable(this.DBconnector.GetTable("SoftwareAssets"));
-            ObservableCollection<MaterialAsset_OtherAsset> OtherAs_To_MatersAs = MaterialAsset_OtherAsset.ParseFromDataTable(this.DBconnector.GetTable("MaterAsset_OtherAssets"));
+            ObservableCollection<MaterialAsset_OtherAsset> materialAsset_OtherAssets = MaterialAsset_OtherAsset.ParseFromDataTable(this.DBconnector.GetTable("MaterAsset_OtherAssets"));
 
             // True gives material asset at the root with information and software children; false
             // puts employees above material assets as an extra level.
@@ -54,7 +54,7 @@ namespace IS_TMaRAS.InformationAssetsTree
                     {
                         // Linking goes only by the material asset id and the other asset id; names
                         // in the link table are not compared here.
-                        if (MaterialAsset_OtherAsset.Contains(OtherAs_To_MatersAs, materialResource.Id, resource.Id))
+                        if (MaterialAsset_OtherAsset.Contains(materialAsset_OtherAssets, materialResource.Id, resource.Id))
                         {
                             materialResourceNode.Nodes.Add(new TreeNode(resource, materialResourceNode));
                         }
@@ -64,7 +64,7 @@ namespace IS_TMaRAS.InformationAssetsTree
                     // link row both appear under the material asset.
                     foreach (Software software in softwares)
                     {
-                        if (MaterialAsset_OtherAsset.Contains(OtherAs_To_MatersAs, materialResource.Id, software.Id))
+                        if (MaterialAsset_OtherAsset.Contains(materialAsset_OtherAssets, materialResource.Id, software.Id))
                         {
                             materialResourceNode.Nodes.Add(new TreeNode(software, materialResourceNode));
                         }
@@ -95,7 +95,7 @@ namespace IS_TMaRAS.InformationAssetsTree
                             //Поиск всех информационных и программных активов, которые пришли из связанных материальных
                             foreach (InformationResource resource in informationResources)
                             {
-                                if (MaterialAsset_OtherAsset.Contains(OtherAs_To_MatersAs, materialResource.Id, resource.Id))
+                                if (MaterialAsset_OtherAsset.Contains(materialAsset_OtherAssets, materialResource.Id, resource.Id))
                                 {
                                     childNodes.Add(new TreeNode(resource, materialResourceNode));
                                 }
@@ -103,7 +103,7 @@ namespace IS_TMaRAS.InformationAssetsTree
 
                             foreach (Software software in softwares)
                             {
-                                if (MaterialAsset_OtherAsset.Contains(OtherAs_To_MatersAs, materialResource.Id, software.Id))
+                                if (MaterialAsset_OtherAsset.Contains(materialAsset_OtherAssets, materialResource.Id, software.Id))
                                 {
                                     childNodes.Add(new TreeNode(software, materialResourceNode));
                                 }

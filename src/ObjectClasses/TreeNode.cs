@@ -127,10 +127,10 @@ namespace IS_TMaRAS.ObjectClasses
         /// </summary>
         public bool FindNodeInCollection(ObservableCollection<TreeNode> tree)
         {
-            bool edge_found = false;
+            bool node_found = false;
             foreach (var node in tree)
             {
-                if (edge_found )
+                if (node_found )
                 {
                     break;
                 }
@@ -139,15 +139,15 @@ namespace IS_TMaRAS.ObjectClasses
                 // are not compared.
                 if (node.Id == Id && node.Name == Name)
                 {
-                    edge_found = true;
+                    node_found = true;
                 }
                 if (node.Nodes.Count > 0)
                 {
-                    if(!edge_found)edge_found = FindNodeInCollection(node.Nodes);
+                    if(!node_found)node_found = FindNodeInCollection(node.Nodes);
                 }
                 
             }
-            return edge_found;
+            return node_found;
         }
 
         /// <summary>

@@ -12,11 +12,11 @@ namespace IS_TMaRAS.Risks
     {
         private SQLLiteDB_Connector dBconnector;
         private ObservableCollection<Asset_Threat> asset_Threats = new ObservableCollection<Asset_Threat>();
-        private ObservableCollection<Asset_Threat_VulnScenario> asset_Threat__VulnScenarios = new ObservableCollection<Asset_Threat_VulnScenario>();
+        private ObservableCollection<Asset_Threat_VulnScenario> asset_Threat_VulnScenarios = new ObservableCollection<Asset_Threat_VulnScenario>();
 
         public SQLLiteDB_Connector DBconnector { get => dBconnector; set => dBconnector = value; }
         public ObservableCollection<Asset_Threat> Asset_Threats { get => asset_Threats; set => asset_Threats = value; }
-        public ObservableCollection<Asset_Threat_VulnScenario> Asset_Threat__VulnScenarios { get => asset_Threat__VulnScenarios; set => asset_Threat__VulnScenarios = value; }
+        public ObservableCollection<Asset_Threat_VulnScenario> Asset_Threat_VulnScenarios { get => asset_Threat_VulnScenarios; set => asset_Threat_VulnScenarios = value; }
 
         public GRIF_Risk() { }
 
@@ -115,17 +115,17 @@ namespace IS_TMaRAS.Risks
                 }
                 // Rounded to 4 decimals, and again to 2 after scaling, so the stored percentage
                 // keeps at most 2 decimals and no floating-point noise.
-                var temp = 1 - Math.Round(bufer_risk, 4);
+                var risk = 1 - Math.Round(bufer_risk, 4);
                 //Если там уже были расчеты то обновляем
                 var Constructed_Risk = new Risk(Asset_Threat.Asset_Id, Asset_Threat.Asset_Name, Asset_Threat.Threat_Id, Asset_Threat.Threat_Name);
                 if (Constructed_Risk.ThereIsRisk(DBconnector, true))
                 {
-                    Constructed_Risk.GRIF_general_risk = Math.Round(temp * 100, 2).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(risk * 100, 2).ToString();
                     Constructed_Risk.UpdateGeneralGRIFRisk(DBconnector, true);
                 }
                 else
                 {
-                    Constructed_Risk.GRIF_general_risk = Math.Round(temp * 100, 2).ToString();
+                    Constructed_Risk.GRIF_general_risk = Math.Round(risk * 100, 2).ToString();
                     Constructed_Risk.InsertRisk(DBconnector, true);
                 }
             }

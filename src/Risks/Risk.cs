@@ -37,16 +37,16 @@ namespace IS_TMaRAS.Risks
         /// <summary>
         /// Full constructor in the same column order as a per-threat table row.
         /// </summary>
-        public Risk(string asset_Id, string asset_Name, string threat_Id, string threat_Name, string gRIF_general_risk1, string gRIF_integrity_risk1, string gRIF_availability_risk1, string gRIF_confidentiality_risk1, string fuzzy_Logic_Average_Risk, string fuzzy_Logic_Max_Risk)
+        public Risk(string asset_Id, string asset_Name, string threat_Id, string threat_Name, string gRIF_general_risk, string gRIF_integrity_risk, string gRIF_availability_risk, string gRIF_confidentiality_risk, string fuzzy_Logic_Average_Risk, string fuzzy_Logic_Max_Risk)
         {
             Asset_Id = asset_Id;
             Asset_Name = asset_Name;
             Threat_Id = threat_Id;
             Threat_Name = threat_Name;
-            GRIF_general_risk = gRIF_general_risk1;
-            GRIF_integrity_risk = gRIF_integrity_risk1;
-            GRIF_availability_risk = gRIF_availability_risk1;
-            GRIF_confidentiality_risk = gRIF_confidentiality_risk1;
+            GRIF_general_risk = gRIF_general_risk;
+            GRIF_integrity_risk = gRIF_integrity_risk;
+            GRIF_availability_risk = gRIF_availability_risk;
+            GRIF_confidentiality_risk = gRIF_confidentiality_risk;
             Fuzzy_Logic_Average_Risk = fuzzy_Logic_Average_Risk;
             Fuzzy_Logic_Max_Risk = fuzzy_Logic_Max_Risk;
         }

@@ -84,8 +84,8 @@ namespace IS_TMaRAS.Risks
         public void CalculateFuzzyRisk()
         {
             // A new calculator is built for each run, so no state carries over between clicks.
-            var test = new FuzzyLogicRisk();
-            test.CalculateAll_Fuzzy_AssetThreatRisks();
+            var fuzzyLogicRisk = new FuzzyLogicRisk();
+            fuzzyLogicRisk.CalculateAll_Fuzzy_AssetThreatRisks();
         }
         private ObservableCollection<Risk> risks = new ObservableCollection<Risk>();
 

@@ -28,8 +28,8 @@ namespace IS_TMaRAS.Risks
         {
             // Opened without a parent and not modal, so several settings windows can be open at
             // once.
-            WindowRisk2_Settings test = new WindowRisk2_Settings();
-            test.Show();
+            WindowRisk2_Settings windowRisk2_Settings = new WindowRisk2_Settings();
+            windowRisk2_Settings.Show();
         }
 
         private void CalculateFuzzyRisk_Click(object sender, RoutedEventArgs e)

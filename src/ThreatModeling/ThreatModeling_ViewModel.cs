@@ -289,16 +289,16 @@ namespace IS_TMaRAS.ThreatModeling
 
         //Метод обновления угроз в списке угроз для выбранного узла
         public void UpdateSelectedAsset_Threats()
-        {   bool isNotSelected = Selected_Asset_Threat == null ? false : true;
+        {   bool isSelected = Selected_Asset_Threat == null ? false : true;
             string nodeId = "", nodeName = "", s_ThreatId = "";
-            if (isNotSelected)
+            if (isSelected)
             {
                 nodeId = Selected_Asset_Threat.Asset_Id;
                 nodeName = Selected_Asset_Threat.Asset_Name;
                 s_ThreatId = Selected_Asset_Threat.Threat_Id;
             }
             Asset_Threats = Asset_Threat.ParseFromDataTable(DBconnector.GetRows("Asset_Threat", new string[] { "@Id", "@Name" }, new string[] { SelectedNode.Get_ID_Name()[0], SelectedNode.Get_ID_Name()[1] }));
-            if (isNotSelected)
+            if (isSelected)
             {
                 foreach (Asset_Threat threat in Asset_Threats)
                 {
@@ -315,9 +315,9 @@ namespace IS_TMaRAS.ThreatModeling
         public void UpdateSelectedAsset_ThreatVulnScenarios()
         {
 
-            int isNotSelected = Selected_Asset_Threat_VulnScenario == null ? 0 : 1;
+            int isSelected = Selected_Asset_Threat_VulnScenario == null ? 0 : 1;
             string nodeId = "", nodeName = "", s_ThreatId = "", selVal = "", selEl = "";
-            if (isNotSelected != 0)
+            if (isSelected != 0)
             {
                 nodeId = Selected_Asset_Threat_VulnScenario.Asset_Id;
                 nodeName = Selected_Asset_Threat_VulnScenario.Asset_Name;
@@ -328,7 +328,7 @@ namespace IS_TMaRAS.ThreatModeling
             // Selected_Asset_Threat must not be null. This rebuilds its VulnScenarios, and the
             // previous selection is found again by its five key fields.
             Selected_Asset_Threat.GetVulnScenarios();
-            if (isNotSelected != 0)
+            if (isSelected != 0)
             {
                 foreach (Asset_Threat_VulnScenario el in Selected_Asset_Threat.VulnScenarios)
                 {
