@@ -48,7 +48,7 @@ namespace IS_TMaRAS.Databases
         public IS_Threat ParseThreatFromField(bool ChangeMode = false)
         {
             int id;
-            if (!int.TryParse(this.Id.ToString(), out id))
+            if (!int.TryParse(this.Id, out id))
             {
                 MessageBox.Show("Некорректный идентификатор");
                 return null;
@@ -72,7 +72,7 @@ namespace IS_TMaRAS.Databases
                 // separator, which GetSplitSources later drops.
                 foreach (string source in Source)
                 {
-                    builder.Append(source.ToString() + "; ");
+                    builder.Append(source + "; ");
                 }
                 string source_str = builder.ToString();
                 string object_of_influence = Object_of_influence;

@@ -127,7 +127,7 @@ namespace IS_TMaRAS.Risks
             {
                 // Assigning the node to itself reruns the setter, which reloads this asset's risk
                 // and threat rows after recalculation.
-                var temp = SelectedNode; SelectedNode = temp;
+                SelectedNode = SelectedNode;
             }
         }
     }

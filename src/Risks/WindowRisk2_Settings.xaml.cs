@@ -2,7 +2,6 @@ using IS_TMaRAS.ObjectClasses;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static System.TimeZoneInfo;
 
 namespace IS_TMaRAS.Risks
 {
