@@ -71,7 +71,7 @@ namespace IS_TMaRAS.ThreatModeling
             Significance = significance;
         }
 
-        //метод для расчета вероятности использования уязвимости или сценария, чек пункт 25, 26
+        //метод для расчета вероятности использования уязвимости или сценария
         public static double[] ComputeParametrizedProbability(Asset_Threat asset_Threat, int p = 1)
         {
             //вспомогательная функция вычисления отрицательных значений
@@ -87,7 +87,7 @@ namespace IS_TMaRAS.ThreatModeling
             //Получаем сценарии и уязвимости для актива и угрозы
             ObservableCollection<Asset_Threat_VulnScenario> tactics_Techniques = ParseFromDataTable(DBconnector.GetRows("Asset_Threat_Vuln_Scenario", new string[] { "@Asset_Id", "@Asset_Name", "@Threat_Id" },
                 new string[] { asset_Threat.Asset_Id, asset_Threat.Asset_Name, asset_Threat.Threat_Id }, new List<string> { "Asset_Id", "Asset_Name", "Threat_Id" }));
-            //Вычисляем параметризованную вероятность для уязвимости и сценария, чек-пункт 25,26
+            //Вычисляем параметризованную вероятность для уязвимости и сценария
             double sum = 0;
             // Holds, per row, the largest positive gap between this row's P+D and any other row's
             // P+D. It starts at 0, so the row with the lowest P+D (and any row when all are equal)
